@@ -53,17 +53,21 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi.UpdateModel
                 {
                     isNumeric = double.TryParse(numbers[i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]);
                 }
-                int earlier = ParamNames.IndexOf(line.Value);
-                if (!isNumeric && earlier < 0)
+                if (!isNumeric)
                 {
-                    throw new ParameterFileParseException(string.Format("'{0}' has a value that is no number: '{1}'.", line.Key, line.Value));
-                }
-                if (!isNumeric && !AllowTemporaryVariables)
-                {
-                    throw new ParameterFileParseException(string.Format("'{0}' takes the temporary variable '{1}', which is not allowed.", line.Key, line.Value));
+                    int earlier = ParamNames.IndexOf(line.Value);
+                    if (earlier < 0)
+                    {
+                        throw new ParameterFileParseException(string.Format("'{0}' has a value that is no number: '{1}'.", line.Key, line.Value));
+                    }
+                    if (!AllowTemporaryVariables)
+                    {
+                        throw new ParameterFileParseException(string.Format("'{0}' takes the temporary variable '{1}', which is not allowed.", line.Key, line.Value));
+                    }
+                    values = ParamData[earlier].Values;
                 }
                 ParamNames.Add(line.Key);
-                ParamData.Add(isNumeric ? new DataArray(values) : ParamData[earlier]);
+                ParamData.Add(new DataArray(values));
             }
         }
 
