@@ -328,10 +328,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApiUtilities
                 }
 
                 string newName;
-                // Any node with a matching identifier is renamed, not only variables, so a
-                // subsequence call named like an old variable is renamed too. Renaming is a single
-                // pass, so chained renames do not compose.
-                if (!string.IsNullOrEmpty(currentExpression.Identifier) && renames.TryGetValue(currentExpression.Identifier, out newName))
+                // Only variable nodes are renamed; a subsequence call named like an old variable
+                // keeps its name and arguments. Renaming is a single pass, so chained renames do
+                // not compose.
+                if (currentExpression.Operation == Operator.Variable && !string.IsNullOrEmpty(currentExpression.Identifier) && renames.TryGetValue(currentExpression.Identifier, out newName))
                 {
                     // Setting ExpressionString replaces the whole node; the node was already
                     // dequeued and its children queued before this.

@@ -36,6 +36,9 @@ namespace Tests
             string renamed = ExpressionUtilities.RenameVariables(
                 "x = (a + b) * -a >= 2", new Dictionary<string, string> { { "a", "c" } }, out valid, out errors);
             Assert.Equal("x = (c + b) * -c >= 2", renamed);
+            renamed = ExpressionUtilities.RenameVariables(
+                "f(a, 1) + f", new Dictionary<string, string> { { "a", "c" }, { "f", "g" } }, out valid, out errors);
+            Assert.Equal("f(c, 1) + g", renamed);
         }
 
         [Fact]
